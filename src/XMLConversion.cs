@@ -360,7 +360,7 @@ namespace Jalberia.e_Invoice.Shared
                 xIInvoive.PresentationDetails = new PresentationDetailsType();
                 xIInvoive.PresentationDetails.SuppressZero = xFInvoice.PresentationDetails.SuppressZero;
                 xIInvoive.PresentationDetails.URL = xFInvoice.PresentationDetails.URL;
-                xIInvoive.PresentationDetails.LogoURL = xIInvoive.PresentationDetails.LogoURL;
+                xIInvoive.PresentationDetails.LogoURL = xFInvoice.PresentationDetails.LogoURL;
                 xIInvoive.DocumentTitle = xFInvoice.PresentationDetails.DocumentTitle;
             }
                         
