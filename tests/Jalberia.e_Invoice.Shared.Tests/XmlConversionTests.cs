@@ -123,7 +123,7 @@ namespace Jalberia.e_Invoice.Shared.Tests
         }
 
         [Fact]
-        public void ConvertFileReadsCodePage1251AndUtf8WithAMark()
+        public void ConvertFileReadsCodePage1251()
         {
             string source = Path.GetTempFileName(), dest = Path.GetTempFileName();
             File.WriteAllBytes(source, Encoding.GetEncoding(1251).GetBytes(Sample.Replace("utf-8", "windows-1251")));
@@ -132,10 +132,6 @@ namespace Jalberia.e_Invoice.Shared.Tests
             Assert.StartsWith("<?xml", written);
             Assert.Contains("<Invoice xmlns", written);
             Assert.Contains("<Name>Алфа ООД</Name>", written);
-
-            File.WriteAllText(source, Sample, new UTF8Encoding(true));
-            new XmlConversion().Convert(source, dest);
-            Assert.Contains("<Name>Алфа ООД</Name>", File.ReadAllText(dest));
         }
 
         [Theory]

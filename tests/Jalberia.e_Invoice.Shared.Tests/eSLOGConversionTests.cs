@@ -54,8 +54,8 @@ namespace Jalberia.e_Invoice.Shared.Tests
                   <CenaPostavke><VrstaCene>AAB</VrstaCene><Cena>52.67</Cena></CenaPostavke>
                   <DavkiPostavke><DavkiNaPostavki><VrstaDavkaPostavke>VAT</VrstaDavkaPostavke><OdstotekDavkaPostavke>9.5</OdstotekDavkaPostavke></DavkiNaPostavki><ZneskiDavkovPostavke><VrstaZneskaDavkaPostavke>125</VrstaZneskaDavkaPostavke><Znesek>79</Znesek></ZneskiDavkovPostavke></DavkiPostavke>
                 </PostavkeRacuna>
-                <PovzetekDavkovRacuna><DavkiRacuna><OdstotekDavka>20</OdstotekDavka></DavkiRacuna><ZneskiDavkov><VrstaZneskaDavka>124</VrstaZneskaDavka><ZnesekDavka>20</ZnesekDavka></ZneskiDavkov><ZneskiDavkov><VrstaZneskaDavka>125</VrstaZneskaDavka><ZnesekDavka>100</ZnesekDavka></ZneskiDavkov></PovzetekDavkovRacuna>
-                <PovzetekZneskovRacuna><ZneskiRacuna><VrstaZneska>86</VrstaZneska><ZnesekRacuna>120</ZnesekRacuna></ZneskiRacuna></PovzetekZneskovRacuna>
+                <PovzetekDavkovRacuna><DavkiRacuna><OdstotekDavka>20</OdstotekDavka></DavkiRacuna><ZneskiDavkov><VrstaZneskaDavka>124</VrstaZneskaDavka><ZnesekDavka>19</ZnesekDavka></ZneskiDavkov><ZneskiDavkov><VrstaZneskaDavka>125</VrstaZneskaDavka><ZnesekDavka>95</ZnesekDavka></ZneskiDavkov></PovzetekDavkovRacuna>
+                <PovzetekZneskovRacuna><ZneskiRacuna><VrstaZneska>86</VrstaZneska><ZnesekRacuna>114.004</ZnesekRacuna></ZneskiRacuna></PovzetekZneskovRacuna>
                 <PoljubnoBesedilo><VrstaBesedila>ZZZ</VrstaBesedila><Besedilo><Tekst1>Plačilo v </Tekst1><Tekst2>30 dneh</Tekst2></Besedilo></PoljubnoBesedilo>
                 REFERENCE
               </Racun>
@@ -116,16 +116,16 @@ namespace Jalberia.e_Invoice.Shared.Tests
             Assert.Equal(9.5M, lines[1].TaxRate.ValueAsDecimal);
 
             ItemType tax = Assert.IsType<ItemType>(Assert.Single(invoice.Tax.VAT.Items));
-            Assert.Equal(20M, tax.AmountAsDecimal);
-            Assert.Equal(100M, tax.TaxedAmountAsDecimal);
+            Assert.Equal(19M, tax.AmountAsDecimal);
+            Assert.Equal(95M, tax.TaxedAmountAsDecimal);
             Assert.Equal(20M, tax.TaxRate.ValueAsDecimal);
-            Assert.Equal(120M, invoice.TotalGrossAmountAsDecimal);
+            Assert.Equal(114M, invoice.TotalGrossAmountAsDecimal);
 
             Assert.Equal(2, invoice.Other.Length);
             Assert.Equal("Note0", invoice.Other[0].Key);
             Assert.Equal("Plačilo v 30 dneh", invoice.Other[0].Value);
             Assert.Equal("Words", invoice.Other[1].Key);
-            Assert.Equal("сто и двадесет лева и 00 ст.", invoice.Other[1].Value);
+            Assert.Equal("сто и четиринадесет лева и 00 ст.", invoice.Other[1].Value);
         }
 
         [Fact]
@@ -166,7 +166,7 @@ namespace Jalberia.e_Invoice.Shared.Tests
         [Fact]
         public void TheTaxRateIsZeroWhereTheBaseIsZero()
         {
-            InvoiceType invoice = Convert(Source().Replace("<ZnesekDavka>100<", "<ZnesekDavka>0<"));
+            InvoiceType invoice = Convert(Source().Replace("<ZnesekDavka>95<", "<ZnesekDavka>0<"));
 
             Assert.Equal(0M, ((ItemType)invoice.Tax.VAT.Items[0]).TaxRate.ValueAsDecimal);
         }
