@@ -11,7 +11,7 @@ namespace Jalberia.e_Invoice.Shared
             XPathDocument doc = new XPathDocument(aFileName);
             navigator = doc.CreateNavigator();
             XPathNodeIterator iterator = navigator.Select(strExpression);
-            iterator.MoveNext();
+            if (!iterator.MoveNext()) return null;
             return iterator.Current.Value;
         }
 
@@ -27,7 +27,7 @@ namespace Jalberia.e_Invoice.Shared
             docNav = new XPathDocument(xnr);
             navigator = docNav.CreateNavigator();
             iterator = navigator.Select(strExpression, manager);
-            iterator.MoveNext();
+            if (!iterator.MoveNext()) return null;
             return iterator.Current.Value;
         }
     }

@@ -7,13 +7,14 @@ namespace Jalberia.e_Invoice.Shared.Tests
     public class XMLUtilsTests
     {
         [Fact]
-        public void QueryXMLReadsTheFirstSelectedNodeOfAFile()
+        public void QueryXMLReadsTheFirstSelectedNodeOfAFileOrNull()
         {
             string file = Path.GetTempFileName();
             File.WriteAllText(file, "<Invoice><Line><Amount>10.50</Amount></Line><Line><Amount>79.00</Amount></Line></Invoice>");
 
             Assert.Equal("10.50", XMLUtils.QueryXML(file, "/Invoice/Line/Amount"));
             Assert.Equal("79.00", XMLUtils.QueryXML(file, "/Invoice/Line[2]/Amount"));
+            Assert.Null(XMLUtils.QueryXML(file, "/Invoice/Total"));
         }
 
         [Fact]
@@ -24,6 +25,7 @@ namespace Jalberia.e_Invoice.Shared.Tests
 
             Assert.Equal("first", XMLUtils.QueryXML(doc, "//a:Note", "urn:invoice"));
             Assert.Equal("other", XMLUtils.QueryXML(doc, "//a:Note", "urn:other"));
+            Assert.Null(XMLUtils.QueryXML(doc, "//a:Total", "urn:invoice"));
         }
     }
 }
