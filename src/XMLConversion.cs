@@ -279,8 +279,11 @@ namespace Jalberia.e_Invoice.Shared
                         xIInvoive.Details.ItemList[i].ListLineItem[j].ReductionDetails[0].PercentageAsDecimal = xIInvoive.Details.ItemList[i].ListLineItem[j].ReductionRate;
                         xIInvoive.Details.ItemList[i].ListLineItem[j].ReductionDetails[0].AmountAsDecimal = System.Convert.ToDecimal(xReductionAmount);
                     }
-                    if (xIInvoive.Details.ItemList[i].ListLineItem[j].TaxRate == null) xIInvoive.Details.ItemList[i].ListLineItem[j].TaxRate = new TaxRateType();
-                    xIInvoive.Details.ItemList[i].ListLineItem[j].TaxRate.ValueAsDecimal = 20M;
+                    if (xIInvoive.Details.ItemList[i].ListLineItem[j].TaxRate == null)
+                    {
+                        xIInvoive.Details.ItemList[i].ListLineItem[j].TaxRate = new TaxRateType();
+                        xIInvoive.Details.ItemList[i].ListLineItem[j].TaxRate.ValueAsDecimal = 20M;
+                    }
                 }
             }
 
@@ -334,8 +337,8 @@ namespace Jalberia.e_Invoice.Shared
                 xIInvoive.PaymentConditions = new PaymentConditionsType();
                 xIInvoive.PaymentConditions.DueDate = xFInvoice.PaymentConditions.DueDate;
             }
-            xIInvoive.Other = new InformationType[xFInvoice.Custom.Length];
-            for (int i = 0; i < xFInvoice.Custom.Length; i++) 
+            xIInvoive.Other = new InformationType[xFInvoice.Custom?.Length ?? 0];
+            for (int i = 0; i < xIInvoive.Other.Length; i++) 
             {
                 xIInvoive.Other[i] = new InformationType();
                 xIInvoive.Other[i].Key = xFInvoice.Custom[i].ID;
@@ -447,6 +450,7 @@ namespace Jalberia.e_Invoice.Shared
                 {
                     reader.Close();
                 }
+                if (updatedFile != eFakturaFileName) System.IO.File.Delete(updatedFile);
             }
         }
         

@@ -137,10 +137,10 @@ namespace Jalberia.e_Invoice.Shared.Conversion
 					{
 						InformationType nfIt = new InformationType();
 						// Keys run Note0, Note1 and so on. The count covers only notes, because
-						// "Words" is added after the loop. Tekst1 and Tekst2 must both be
-						// non-null.
+						// "Words" is added after the loop. A missing Tekst1 or Tekst2 adds
+						// nothing.
 						nfIt.Key = "Note"+loInformation.Count.ToString();
-						nfIt.Value = loPoljubnoBesedilo.Besedilo.Tekst1.ToString() + loPoljubnoBesedilo.Besedilo.Tekst2.ToString();
+						nfIt.Value = loPoljubnoBesedilo.Besedilo.Tekst1 + loPoljubnoBesedilo.Besedilo.Tekst2;
 						loInformation.Add(nfIt);
 					}
 				}

@@ -40,6 +40,7 @@ namespace Jalberia.e_Invoice.Shared.Tests
                     <ListElement Usage="Unit">пакет</ListElement>
                     <ListElement Usage="UnitPrice">10.50</ListElement>
                     <ListElement Usage="Amount">21.00</ListElement>
+                    <ListElement Usage="TaxRate">9</ListElement>
                   </ListLineItem>
                   <ListLineItem>
                     <ListElement Usage="Number">2</ListElement>
@@ -102,6 +103,7 @@ namespace Jalberia.e_Invoice.Shared.Tests
             Assert.Equal(2M, lines[0].Quantity.ValueAsDecimal);
             Assert.Equal(10.50M, lines[0].UnitPriceAsDecimal);
             Assert.Equal("21.00", lines[0].LineItemAmount);
+            Assert.Equal(9M, lines[0].TaxRate.ValueAsDecimal);
             Assert.Equal("бр.", lines[1].Quantity.Unit);
             Assert.Equal(1M, lines[1].Quantity.ValueAsDecimal);
             Assert.Equal(20M, lines[1].TaxRate.ValueAsDecimal);
@@ -189,6 +191,15 @@ namespace Jalberia.e_Invoice.Shared.Tests
             InvoiceType invoice = Convert(Sample.Remove(start, end - start));
 
             Assert.Equal("Освобождаване от ДДС", Assert.Single(invoice.Tax.VAT.Items));
+        }
+
+        [Fact]
+        public void NoCustomEntriesGiveNoOtherEntries()
+        {
+            InvoiceType invoice = Convert(Sample.Remove(Sample.IndexOf("<Custom"), Sample.IndexOf("</InvoiceType>") - Sample.IndexOf("<Custom")));
+
+            Assert.Null(invoice.Other);
+            Assert.Null(invoice.Biller.MOL);
         }
 
         [Fact]

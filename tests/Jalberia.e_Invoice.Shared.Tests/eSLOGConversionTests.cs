@@ -180,6 +180,14 @@ namespace Jalberia.e_Invoice.Shared.Tests
         }
 
         [Fact]
+        public void ANoteWithOneTextLineKeepsIt()
+        {
+            InvoiceType invoice = Convert(Source().Replace("<Tekst2>30 dneh</Tekst2>", ""));
+
+            Assert.Equal("Plačilo v ", invoice.Other[0].Value);
+        }
+
+        [Fact]
         public void ADateOfAnotherShapeOrAnUnknownCurrencyThrows()
         {
             Assert.Throws<FormatException>(() => Convert(Source().Replace("20260310", "10.03.2026")));
