@@ -371,7 +371,7 @@ namespace Jalberia.e_Invoice.Shared
             MemoryStream stream = new MemoryStream();
 
             System.Xml.XmlWriter xmlWriter = System.Xml.XmlWriter.Create(stream,
-              new System.Xml.XmlWriterSettings() { Encoding = Encoding.UTF8 });
+              new System.Xml.XmlWriterSettings() { Encoding = new UTF8Encoding(false) });
             writeInvoice.Serialize(xmlWriter, xIInvoive);
             xmlWriter.Close();
             stream.Seek(0, SeekOrigin.Begin);

@@ -497,7 +497,7 @@ namespace Jalberia.e_Invoice.Shared.Conversion
 
 			loInvoice.Other = loInformation.ToArray();
 			MemoryStream memoryStream = new MemoryStream();
-			XmlWriter xmlWriter = XmlWriter.Create(memoryStream, new XmlWriterSettings { Encoding = System.Text.Encoding.UTF8 });
+			XmlWriter xmlWriter = XmlWriter.Create(memoryStream, new XmlWriterSettings { Encoding = new System.Text.UTF8Encoding(false) });
 			loSerializer.Serialize(xmlWriter, loInvoice);
 			// Closing flushes the writer. Without it, the stream length read below could miss
 			// buffered output.

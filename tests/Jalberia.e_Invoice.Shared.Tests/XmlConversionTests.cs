@@ -65,11 +65,9 @@ namespace Jalberia.e_Invoice.Shared.Tests
             </InvoiceType>
             """;
 
-        // The text starts with the byte-order mark that the file jobs write.
         internal static InvoiceType Read(string xml)
         {
-            Assert.Equal('\uFEFF', xml[0]);
-            return (InvoiceType)new XmlSerializer(typeof(InvoiceType)).Deserialize(new StringReader(xml.Substring(1)));
+            return (InvoiceType)new XmlSerializer(typeof(InvoiceType)).Deserialize(new StringReader(xml));
         }
 
         private static InvoiceType Convert(string eFaktura)
