@@ -16,14 +16,14 @@ namespace Jalberia.e_Invoice.Shared
 
             TextReader rIn = new StringReader(eFakturaData);
             xFInvoice = (Jalberia.e_Invoice.Shared.eFaktura.InvoiceType)readFaktura.Deserialize(rIn);
-            System.Globalization.CultureInfo xDefultCI = System.Globalization.CultureInfo.InstalledUICulture;
-            System.Globalization.NumberFormatInfo xDecimalNfi = (System.Globalization.NumberFormatInfo)xDefultCI.NumberFormat.Clone();
+            System.Globalization.CultureInfo xDefaultCI = System.Globalization.CultureInfo.InstalledUICulture;
+            System.Globalization.NumberFormatInfo xDecimalNfi = (System.Globalization.NumberFormatInfo)xDefaultCI.NumberFormat.Clone();
             xDecimalNfi.NumberDecimalSeparator = ".";
 
             if (xFInvoice.GeneratingSystem != null) xIInvoive.GeneratingSystem = xFInvoice.GeneratingSystem; else xIInvoive.GeneratingSystem = "";
             xIInvoive.Signature = xIInvoive.Signature;
 
-            xIInvoive.InvoiceCurrency = (CurrencyType)xFInvoice.TotalGrossAmount.Currency;
+            xIInvoive.InvoiceCurrency = xFInvoice.TotalGrossAmount.Currency;
 
             switch (xFInvoice.InvoiceHeader.InvoiceTypeCode)
             {
@@ -155,7 +155,7 @@ namespace Jalberia.e_Invoice.Shared
                     if (xPMethodEF.BeneficiaryAccount[j].BankCode != null)
                     {
                         xPMethod.BeneficiaryAccount[j].BankCode = new BankCodeCType();
-                        xPMethod.BeneficiaryAccount[j].BankCode.BankCodeType = (CountryCodeType)xPMethodEF.BeneficiaryAccount[j].BankCode.BankCodeType;
+                        xPMethod.BeneficiaryAccount[j].BankCode.BankCodeType = xPMethodEF.BeneficiaryAccount[j].BankCode.BankCodeType;
                         xPMethod.BeneficiaryAccount[j].BankCode.Value = xPMethodEF.BeneficiaryAccount[j].BankCode.Value;
                     }
                     xPMethod.BeneficiaryAccount[j].BankName = xPMethodEF.BeneficiaryAccount[j].BankName;
@@ -240,7 +240,7 @@ namespace Jalberia.e_Invoice.Shared
                                 {
                                     xIInvoive.Details.ItemList[i].ListLineItem[j].AlternativeUnitPrice = new AlternativePriceType();
                                     xIInvoive.Details.ItemList[i].ListLineItem[j].AlternativeUnitPrice.Currency = (CurrencyType)Enum.Parse(typeof(CurrencyType), xListElement.Unit);
-                                    xIInvoive.Details.ItemList[i].ListLineItem[j].AlternativeUnitPrice.ValueAsDecimal = decimal.Parse(xListElement.Value, xDecimalNfi); ;
+                                    xIInvoive.Details.ItemList[i].ListLineItem[j].AlternativeUnitPrice.ValueAsDecimal = decimal.Parse(xListElement.Value, xDecimalNfi);
                                 }
                                 xIInvoive.Details.ItemList[i].ListLineItem[j].UnitPriceAsDecimal = decimal.Parse(xListElement.Value, xDecimalNfi);
                             }
@@ -367,7 +367,6 @@ namespace Jalberia.e_Invoice.Shared
                 xIInvoive.DocumentTitle = xFInvoice.PresentationDetails.DocumentTitle;
             }
                         
-            StringBuilder xContent = new StringBuilder();
             MemoryStream stream = new MemoryStream();
 
             System.Xml.XmlWriter xmlWriter = System.Xml.XmlWriter.Create(stream,
@@ -377,7 +376,6 @@ namespace Jalberia.e_Invoice.Shared
             stream.Seek(0, SeekOrigin.Begin);
             byte[] data = new byte[stream.Length];
             stream.Read(data, 0, (int)stream.Length);
-            byte[] oADBOM = { 0xEF, 0xBB, 0xBF };
             return Encoding.UTF8.GetString(data);
         }
 
