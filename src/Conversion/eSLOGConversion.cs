@@ -135,13 +135,13 @@ namespace Jalberia.e_Invoice.Shared.Conversion
 					PoljubnoBesedilo loPoljubnoBesedilo = (PoljubnoBesedilo)loRacun;
 					if(loPoljubnoBesedilo.VrstaBesedila == VrstaBesedila.ZZZ)
 					{
-						InformationType nfIt = new InformationType();
+						InformationType loNote = new InformationType();
 						// Keys run Note0, Note1 and so on. The count covers only notes, because
 						// "Words" is added after the loop. A missing Tekst1 or Tekst2 adds
 						// nothing.
-						nfIt.Key = "Note"+loInformation.Count.ToString();
-						nfIt.Value = loPoljubnoBesedilo.Besedilo.Tekst1 + loPoljubnoBesedilo.Besedilo.Tekst2;
-						loInformation.Add(nfIt);
+						loNote.Key = "Note"+loInformation.Count.ToString();
+						loNote.Value = loPoljubnoBesedilo.Besedilo.Tekst1 + loPoljubnoBesedilo.Besedilo.Tekst2;
+						loInformation.Add(loNote);
 					}
 				}
 				if(loRacun is DatumiRacuna)
@@ -318,19 +318,18 @@ namespace Jalberia.e_Invoice.Shared.Conversion
 					loInvoice.Tax.VAT.Items = new ItemType[1];
 					loInvoice.Tax.VAT.Items[0] = new ItemType();
 					(loInvoice.Tax.VAT.Items[0] as ItemType).AmountAsDecimal = decimal.Round(new decimal(loDavkiRacuna.DavkiRacuna.OdstotekDavka),2);
-					// x2 is the tax amount and x3 the taxable base. The rate below is derived from
-					// them.
-					float x2 = 0;float x3 = 0;
+					// The rate below is derived from the tax amount and the taxable base.
+					float lnTaxAmount = 0;float lnTaxableBase = 0;
 					for (int jx = 0; jx < loDavkiRacuna.ZneskiDavkov.Length; jx++)
 					{
 						switch (loDavkiRacuna.ZneskiDavkov[jx].VrstaZneskaDavka)
 							{
 								case VrstaZneskaDavka.Item124:
-									x2 = loDavkiRacuna.ZneskiDavkov[jx].ZnesekDavka;
-									(loInvoice.Tax.VAT.Items[0] as ItemType).AmountAsDecimal = decimal.Round(new decimal(x2),2); 
+									lnTaxAmount = loDavkiRacuna.ZneskiDavkov[jx].ZnesekDavka;
+									(loInvoice.Tax.VAT.Items[0] as ItemType).AmountAsDecimal = decimal.Round(new decimal(lnTaxAmount),2); 
 									break;
 								case VrstaZneskaDavka.Item125:
-									x3 = loDavkiRacuna.ZneskiDavkov[jx].ZnesekDavka;
+									lnTaxableBase = loDavkiRacuna.ZneskiDavkov[jx].ZnesekDavka;
 									(loInvoice.Tax.VAT.Items[0] as ItemType).TaxedAmountAsDecimal = decimal.Round(new decimal(loDavkiRacuna.ZneskiDavkov[jx].ZnesekDavka),2); 
 									break;
 								case VrstaZneskaDavka.Item176:
@@ -349,7 +348,7 @@ namespace Jalberia.e_Invoice.Shared.Conversion
 					// converting that to decimal throws OverflowException. The catch turns that
 					// case into a rate of 0. Example: tax 20 over base 100 gives 20.00.
 					try{
-						(loInvoice.Tax.VAT.Items[0] as ItemType).TaxRate.ValueAsDecimal = decimal.Round(new decimal((x2/x3)*100),2);
+						(loInvoice.Tax.VAT.Items[0] as ItemType).TaxRate.ValueAsDecimal = decimal.Round(new decimal((lnTaxAmount/lnTaxableBase)*100),2);
 					}catch{
 						(loInvoice.Tax.VAT.Items[0] as ItemType).TaxRate.ValueAsDecimal = decimal.Round(new decimal(0));
 					}
@@ -425,7 +424,7 @@ namespace Jalberia.e_Invoice.Shared.Conversion
 					lbListLineItem.TaxRate = new TaxRateType();
 					for (int jx = 0; jx < loRacunskaPostavka.DavkiPostavke.Length; jx++)
 							{
-								DavkiPostavke loDavkaPostavka = (DavkiPostavke)loRacunskaPostavka.DavkiPostavke[jx];
+								DavkiPostavke loDavkaPostavka = loRacunskaPostavka.DavkiPostavke[jx];
 								switch (loDavkaPostavka.DavkiNaPostavki.VrstaDavkaPostavke)
 								{
 									case VrstaDavkaPostavke.VAT:
@@ -437,17 +436,17 @@ namespace Jalberia.e_Invoice.Shared.Conversion
 										//Акциз
 										break;
 								}
-								double x2 = 0; double x3 = 0;
+								double lnTaxAmount = 0; double lnTaxableBase = 0;
 								for (int jt = 0; jt < loRacunskaPostavka.DavkiPostavke[jx].ZneskiDavkovPostavke.Length; jt++)
 								{
 									ZneskiDavkovPostavke loZneskiDavkovPostavke = loRacunskaPostavka.DavkiPostavke[jx].ZneskiDavkovPostavke[jt];
 									switch (loZneskiDavkovPostavke.VrstaZneskaDavkaPostavke)
 									{
 										case VrstaZneskaDavkaPostavke.Item124:
-											x2 = loZneskiDavkovPostavke.Znesek;
+											lnTaxAmount = loZneskiDavkovPostavke.Znesek;
 											break;
 										case VrstaZneskaDavkaPostavke.Item125:
-											x3 = loZneskiDavkovPostavke.Znesek;
+											lnTaxableBase = loZneskiDavkovPostavke.Znesek;
 											break;
 										case VrstaZneskaDavkaPostavke.XB5:
 											
